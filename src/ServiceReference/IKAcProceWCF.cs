@@ -18,6 +18,7 @@ namespace KAcProceBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcProceWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKAcProceWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcProceWCF/AS_GetParams", ReplyAction="http://kactus/IKAcProceWCF/AS_GetParamsResponse")]
