@@ -63,8 +63,10 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 		public void Set_Appserver(string valueA, string valueB) {
 			g_valueA = valueA;
 			g_valueB = valueB;
-			// Every call creates a new channel. The values are kept so InicializaServer can
-			// rebuild it.
+			// Every call creates a new channel, and the previous one is released. The values are
+			// kept so InicializaServer can rebuild it.
+			if (com != null)
+				((IClientChannel) com).Abort();
 			com = new ServiceWrapper<IKAcProceWCF>(valueA, valueB).Channel;
 		}
 
@@ -94,11 +96,8 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 						return result;
 					}
 					catch (TimeoutException exct) {
-						InicializaServer();
-						result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-						if (result == null)
-							return System.DBNull.Value;
-						return result;
+						// A timeout is not retried: the server may already have applied the delta.
+						throw new System.Runtime.InteropServices.COMException(exct.GetType().FullName + Message); 
 					}
 					catch (Exception exc) {
 						throw new System.Runtime.InteropServices.COMException( exc.GetType().FullName + exc.Message); 
@@ -520,12 +519,8 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					return resp;
 				}
 				catch (TimeoutException exct) {
-					InicializaServer();
-					object[] dataIn  = (object[]) pDataIN;
-					object[] dataOut;
-					int resp =  com.EjecutarSQL(dataIn, out dataOut, out pStError);
-					pDataOUT = dataOut;
-					return resp;
+					// A timeout is not retried: the server may still be running the statement.
+					throw new System.Runtime.InteropServices.COMException(exct.GetType().FullName + "  " + Message); 
 				}
 				catch (Exception exc) {
 						throw new System.Runtime.InteropServices.COMException(exc.GetType().FullName + "  " +exc.Message);

@@ -23,6 +23,8 @@ public class AppServerHost {
 		private static readonly Type[] KnownTypes = { typeof(object[]) };
 		private TcpListener listener;
 		private readonly List<TcpClient> clients = new List<TcpClient>();
+		// How long each answer waits after its operation has run, as on a busy server.
+		public TimeSpan Delay;
 
 		public static void Main(string[] args) {
 			int port = new AppServerHost().Start(int.Parse(args[0]));
@@ -81,6 +83,7 @@ public class AppServerHost {
 				while (reader.ReadByte() == 0x06) {
 					byte[] data = reader.ReadBytes(reader.Read7BitEncodedInt());
 					Message reply = Dispatch(session, encoder.ReadMessage(new ArraySegment<byte>(data), buffers));
+					Thread.Sleep(Delay);
 					ArraySegment<byte> bytes = encoder.WriteMessage(reply, int.MaxValue, buffers);
 					writer.Write((byte)0x06);
 					writer.Write7BitEncodedInt(bytes.Count);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using AppServer;
 using KAcProceBD;
 using Xunit;
@@ -28,6 +30,13 @@ public class KAcProceTests : IDisposable {
 		private KAcProce LoggedIn() {
 			kacproce.ProgramLogin(new object[] { "ana" }, out object dataOut, out string error);
 			return kacproce;
+		}
+
+		// The server answers five seconds after running each operation; the client waits half a second.
+		private void SlowServer() {
+			server.Delay = TimeSpan.FromSeconds(5);
+			object channel = typeof(KAcProce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kacproce);
+			((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(500);
 		}
 
 		private static string Output(Action call) {
@@ -90,6 +99,10 @@ public class KAcProceTests : IDisposable {
 			Assert.Equal(0, LoggedIn().EjecutarSQL(new object[] { "SELECT 1" }, out object dataOut, out string error));
 			Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
 			Assert.Equal("", error);
+
+			// A timed-out statement may still run on the server, so it is reported, not sent again.
+			SlowServer();
+			Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => kacproce.EjecutarSQL(new object[] { "UPDATE" }, out dataOut, out error)).Message);
 		}
 
 		[Fact]
@@ -104,6 +117,13 @@ public class KAcProceTests : IDisposable {
 			Assert.Equal(2, recsOut);
 			Assert.Equal(delta, rows);
 			Assert.Equal("", param);
+
+			// A timed-out delta may already be applied, so it is reported, not applied again.
+			SlowServer();
+			Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => kacproce.AS_ApplyUpdates("Lento", new object[] { 3 }, 0, out errorCount, ref ownerData)).Message);
+			server.Delay = TimeSpan.Zero;
+			kacproce.AS_GetRecords("Lento", -1, out recsOut, 0, null, ref param, ref ownerData);
+			Assert.Equal(1, recsOut);
 		}
 
 		[Fact]
