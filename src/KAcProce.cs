@@ -13,7 +13,7 @@ namespace KAcProceBD
 [ComVisible(true)]
 [Guid("BE9D3C5C-346F-45C2-A508-0C0E548AA5FD")]
 public interface IKAcProce {
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string host, string port);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic(object pDataIN, out object pDataOUT);
 		DateTime BuscarFechaServidor();
@@ -37,8 +37,8 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_host;
+		private string g_port;
 		/// <summary>
 		/// User-facing text for communication and timeout failures that are reported instead of
 		/// retried.
@@ -56,18 +56,18 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 		/// result of 1 throws here; any other result lets the caller go on and repeat its call.
 		/// </summary>
 		private void InicializaServer() {
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_host, g_port);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 				throw new System.Runtime.InteropServices.COMException(g_Txterror);
 		}
-		public void Set_Appserver(string valueA, string valueB) {
-			g_valueA = valueA;
-			g_valueB = valueB;
+		public void Set_Appserver(string host, string port) {
+			g_host = host;
+			g_port = port;
 			// Every call creates a new channel, and the previous one is released. The values are
 			// kept so InicializaServer can rebuild it.
 			if (com != null)
 				((IClientChannel) com).Abort();
-			com = new ServiceWrapper<IKAcProceWCF>(valueA, valueB).Channel;
+			com = new ServiceWrapper<IKAcProceWCF>(host, port).Channel;
 		}
 
 

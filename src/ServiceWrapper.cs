@@ -3,15 +3,15 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
 /// <summary>
-/// Opens the net.tcp channel to the application server: valueA is its host name or address and
-/// valueB its TCP port. The proxy implements IClientChannel.
+/// Opens the net.tcp channel to the application server at host (name or address) and TCP port.
+/// The proxy implements IClientChannel.
 /// </summary>
 public class ServiceWrapper<T> {
 		public T Channel { get; private set; }
 
-		public ServiceWrapper(string valueA, string valueB) {
+		public ServiceWrapper(string host, string port) {
 			NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-			EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+			EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
 			Channel = new ChannelFactory<T>(binding, address).CreateChannel();
 		}
 }
