@@ -86,7 +86,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException( exc.Message);
 					}
-					catch (CommunicationException exct) {
+					catch (CommunicationException) {
 						// The retry runs once and outside any try. If the repeated call fails, its
 						// WCF exception reaches the COM caller unwrapped.
 						InicializaServer();
@@ -141,13 +141,13 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException(exc.Message);
 					}
-					catch (CommunicationException exct) {
+					catch (CommunicationException) {
 						InicializaServer();
 						result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramVector, ref OwnerData);
 						Params = "";
 						return result;
 					}
-					catch (TimeoutException exct) {
+					catch (TimeoutException) {
 						InicializaServer();
 						result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramVector, ref OwnerData);
 						Params = "";
@@ -179,7 +179,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 							catch (FaultException exc) {
 								throw new System.Runtime.InteropServices.COMException( exc.Message);
 							}
-							catch (CommunicationException exct) {
+							catch (CommunicationException) {
 								InicializaServer();
 								return com.AS_DataRequest(ProviderName, valDATA);
 							}
@@ -205,7 +205,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException(exc.Message);
 					}
-					catch (CommunicationException exct) {
+					catch (CommunicationException) {
 						InicializaServer();
 						return com.AS_GetProviderNames();
 					}
@@ -228,7 +228,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException( exc.Message);
 					}
-					catch (CommunicationException exct) {
+					catch (CommunicationException) {
 						InicializaServer();
 						return com.AS_GetParams(ProviderName, ref OwnerData);
 					}
@@ -250,7 +250,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 					catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException(exc.Message);
 					}
-					catch (CommunicationException exct) {
+					catch (CommunicationException) {
 						InicializaServer();
 						return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 					}
@@ -510,7 +510,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 				catch (FaultException exc) {
 						throw new System.Runtime.InteropServices.COMException( exc.Message);
 				}
-				catch (CommunicationException exct) {
+				catch (CommunicationException) {
 					InicializaServer();
 					object[] dataIn  = (object[]) pDataIN;
 					object[] dataOut;
