@@ -125,7 +125,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
 						Params = "";
 
 					object[] paramVector;
-					if (Params is object[] && !(Params is System.DBNull))
+					if (Params is object[])
 						paramVector = (object[])Params;
 					else {
 						paramVector = new object[] { Params };
