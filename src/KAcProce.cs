@@ -447,8 +447,7 @@ public class KAcProce : IKAcProce, Midas.IAppServer, IDisposable {
                  // A non-array argument becomes a COMException naming InvalidCastException, and
                  // nothing is sent.
                  object[] dIn = (object[]) pDataIN;
-					int resp =  com.GenerarRMT(dIn);
-							return resp;
+					return com.GenerarRMT(dIn);
 					}
 				catch (FaultException exc) {
 						  throw new System.Runtime.InteropServices.COMException( exc.Message);
